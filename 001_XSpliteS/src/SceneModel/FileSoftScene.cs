@@ -41,6 +41,7 @@ namespace XSpliteS.SceneModel
 
 				UtilityDll.OutputDebugStringW(filePathName);
 				saveLayoutFile(filePathName, sceneName);
+				return true;
 			}
 			catch (Exception exp)
 			{
@@ -388,7 +389,7 @@ namespace XSpliteS.SceneModel
 								// Field 1 is the pitch saved as an integer. The value left after
 								// the loop, from the last monitor read, is reused as the pixel
 								// size of every window; it is 0 when no monitor was read.
-								dotPitchValue = utility.parseFloat(attr[1]);
+								dotPitchValue = UtilityDll.MyDoubleParse(attr[1]);
 								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
 
 
@@ -420,10 +421,10 @@ namespace XSpliteS.SceneModel
 								// their defaults.
 								if (frameAttr.Length == 4)
 								{
-									double top = utility.parseFloat(frameAttr[0]);
-									double bottom = utility.parseFloat(frameAttr[1]);
-									double left = utility.parseFloat(frameAttr[2]);
-									double right = utility.parseFloat(frameAttr[3]);
+									double top = UtilityDll.MyDoubleParse(frameAttr[0]);
+									double bottom = UtilityDll.MyDoubleParse(frameAttr[1]);
+									double left = UtilityDll.MyDoubleParse(frameAttr[2]);
+									double right = UtilityDll.MyDoubleParse(frameAttr[3]);
 									banner.vScreemEdge.bezelLeft = left;
 									banner.vScreemEdge.bezelRight = right;
 									banner.vScreemEdge.bezelTop = top;
@@ -435,7 +436,7 @@ namespace XSpliteS.SceneModel
 							else if (attr.Length == 15)
 							{
 							   //15 参数
-								dotPitchValue = utility.parseFloat(attr[1]);
+								dotPitchValue = UtilityDll.MyDoubleParse(attr[1]);
 								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
 
 								banner.devId = (uint)devid;
@@ -464,10 +465,10 @@ namespace XSpliteS.SceneModel
 								String[] frameAttr = frameString.Split(',');
 								if (frameAttr.Length == 4)
 								{
-									double top = utility.parseFloat(frameAttr[0]);
-									double bottom = utility.parseFloat(frameAttr[1]);
-									double left = utility.parseFloat(frameAttr[2]);
-									double right = utility.parseFloat(frameAttr[3]);
+									double top = UtilityDll.MyDoubleParse(frameAttr[0]);
+									double bottom = UtilityDll.MyDoubleParse(frameAttr[1]);
+									double left = UtilityDll.MyDoubleParse(frameAttr[2]);
+									double right = UtilityDll.MyDoubleParse(frameAttr[3]);
 									banner.vScreemEdge.bezelLeft = left;
 									banner.vScreemEdge.bezelRight = right;
 									banner.vScreemEdge.bezelTop = top;
@@ -479,7 +480,7 @@ namespace XSpliteS.SceneModel
 							else if (attr.Length == 14)
 							{
 								//一共14参数
-								dotPitchValue = utility.parseFloat(attr[1]);
+								dotPitchValue = UtilityDll.MyDoubleParse(attr[1]);
 								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
 
 								banner.devId = (uint)devid;
@@ -507,10 +508,10 @@ namespace XSpliteS.SceneModel
 								String[] frameAttr = frameString.Split(',');
 								if (frameAttr.Length == 4)
 								{
-									double top = utility.parseFloat(frameAttr[0]);
-									double bottom = utility.parseFloat(frameAttr[1]);
-									double left = utility.parseFloat(frameAttr[2]);
-									double right = utility.parseFloat(frameAttr[3]);
+									double top = UtilityDll.MyDoubleParse(frameAttr[0]);
+									double bottom = UtilityDll.MyDoubleParse(frameAttr[1]);
+									double left = UtilityDll.MyDoubleParse(frameAttr[2]);
+									double right = UtilityDll.MyDoubleParse(frameAttr[3]);
 									banner.vScreemEdge.bezelLeft = left;
 									banner.vScreemEdge.bezelRight = right;
 									banner.vScreemEdge.bezelTop = top;

@@ -42,6 +42,8 @@ namespace XSpliteS
                     device.channel0 = childNode.Attributes["channel0"].Value;
                     device.channel1 = childNode.Attributes["channel1"].Value;
                     _device_list.Add(device);
+                    _namelist_list.Add(device.channel0);
+                    _namelist_list.Add(device.channel1);
                 }
             }
 

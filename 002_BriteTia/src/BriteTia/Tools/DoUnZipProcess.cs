@@ -419,7 +419,7 @@ namespace BriteTia.Tools
                 {
                     resultStr = procCmd.StandardOutput.ReadToEnd();
                     Console.WriteLine(resultStr);
-                    if (resultStr.Contains("incorrect password"))
+                    if (resultStr.Contains("Wrong password"))
                     {
                         return UnzipResult.InvalidPassword;
                     }

@@ -1,0 +1,31 @@
+using System;
+
+namespace XSpliteS.Model
+{
+    /// <summary>
+    /// Unit conversions of the device protocol. Positions are signed 16.16 fixed point in mm, sent
+    /// as high and low 16-bit halves; pitches are whole thousandths of a mm.
+    /// </summary>
+    public static class utility
+    {
+        public static uint PhyicalPos2Hex(double mm)
+        {
+            return (uint)(int)Math.Round(mm * 65536);
+        }
+
+        public static double HexPhyicalPos2double(uint hex)
+        {
+            return (int)hex / 65536.0;
+        }
+
+        public static uint DispitchPhyicalTo100Int(double pitch)
+        {
+            return (uint)Math.Round(pitch * 1000);
+        }
+
+        public static double To1000Int_DispitchPhyical(int pitch)
+        {
+            return pitch / 1000.0;
+        }
+    }
+}
