@@ -165,10 +165,8 @@ int64_t WritePrivateProfileString(const wchar16 *section, const wchar16 *key, co
     char *sec = to_utf8(section), *k = to_utf8(key), *v = to_utf8(val), *path = to_utf8(file);
     char *data = read_all(path), *save = NULL;
     int in_section = 0, done = 0;
-    FILE *f = fopen(path, "wb");
-    if (!f || !sec || !k || !v) {
-        if (f)
-            fputs(data, f), fclose(f);
+    FILE *f = NULL;
+    if (!sec || !k || !v || !(f = fopen(path, "wb"))) {
         free(sec); free(k); free(v); free(path); free(data);
         return 0;
     }
