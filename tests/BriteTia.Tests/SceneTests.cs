@@ -96,6 +96,12 @@ namespace BriteTia.Tests
             Assert.Equal("1", ((XmlElement)windows[0]).GetAttribute("devId"));
             Assert.Equal("1,2", ((XmlElement)windows[1]).GetAttribute("devId"));
             Assert.Equal(0, windows[2].Attributes.Count);
+
+            // A scene whose file can't be written is reported and stays absent.
+            scenes.loadAllSceneFile();
+            Directory.CreateDirectory(SceneFile(2));
+            Assert.False(scenes.SaveSceneLayout(2, "Lost"));
+            Assert.False(scenes.IsExistSceneId(0, 2));
         }
 
         [Fact]
@@ -114,6 +120,7 @@ namespace BriteTia.Tests
             SceneManager.DeviceScene main = Scene(1);
             Assert.Equal(3, main.smartOutputChannel.Count);
             Assert.Equal(2u, main.smartOutputChannel[2].devId);
+            Assert.Equal(1u, main.smartOutputChannel[2].phy_ch);
             Assert.Equal(205, main.smartOutputChannel[2].p_hpos_f);
             Assert.Equal(1, main.smartOutputChannel[2].p_vpos_f);
             Assert.Equal(0.1, main.smartOutputChannel[0].pix_hsize);
@@ -165,6 +172,7 @@ namespace BriteTia.Tests
             Assert.True(FileSoftScene.GetInst().LoadLayoutFromFile(Path.Combine(dir, "Layout", "wall.xml")));
 
             Assert.Equal(3, sdk.m_smartOutputChannel.Count);
+            Assert.Equal(1u, sdk.m_smartOutputChannel[2].phy_ch);
             Assert.Equal(103, sdk.m_smartOutputChannel[1].p_hpos_f);
             Assert.Equal(1, sdk.m_smartOutputChannel[1].vScreemEdge.bezelLeft);
             Assert.Equal(new uint[] { 1, 2 }, sdk.m_devRresoluion.Keys);
@@ -179,6 +187,14 @@ namespace BriteTia.Tests
             Assert.Equal(3, sdk.m_smartWindowList.Count);
             Assert.All(sdk.m_smartWindowList, w => Assert.Equal(1u, w.devId));
             Assert.Equal(-110, sdk.m_smartWindowList[2].win_hstart);
+
+            // A device without its dotPitch fails the load.
+            string file = Path.Combine(dir, "Layout", "wall.xml");
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            ((XmlElement)doc.GetElementsByTagName("Device")[1]).RemoveAttribute("dotPitch");
+            doc.Save(file);
+            Assert.False(FileSoftScene.GetInst().LoadLayoutFromFile(file));
         }
 
         [Fact]

@@ -373,8 +373,8 @@ namespace XSpliteS.SceneModel
 						foreach (XmlNode item in monitorList)
 						{
 							// A missing attribute or an unparsable number throws here, and the
-							// outer catch swallows it. Everything applied before that point stays
-							// applied.
+							// outer catch prints it and returns false. Everything applied before
+							// that point stays applied.
 							string param = item.Attributes["param"].Value.ToString();
 
 							uint id = uint.Parse(item.Attributes["Id"].Value.ToString());
@@ -394,7 +394,7 @@ namespace XSpliteS.SceneModel
 
 
 								banner.devId = (uint)devid;
-								banner.phy_ch = id;
+								banner.phy_ch = ((id - 1) % 4) + 1;
 								banner.pix_hsize = dotPitchValue;
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
@@ -440,7 +440,7 @@ namespace XSpliteS.SceneModel
 								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
 
 								banner.devId = (uint)devid;
-								banner.phy_ch = id;
+								banner.phy_ch = ((id - 1) % 4) + 1;
 								banner.pix_hsize = dotPitchValue;
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
@@ -484,7 +484,7 @@ namespace XSpliteS.SceneModel
 								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
 
 								banner.devId = (uint)devid;
-								banner.phy_ch = id;
+								banner.phy_ch = ((id - 1) % 4) + 1;
 								banner.pix_hsize = dotPitchValue;
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
@@ -678,6 +678,7 @@ namespace XSpliteS.SceneModel
 			catch (Exception exp)
 			{
 				Console.WriteLine(exp.Message);
+				return false;
 			}
 			return true;
 		}

@@ -560,9 +560,9 @@ namespace XSpliteS.SceneModel
         }
 
         /// <summary>
-        /// The scene is marked valid and renamed before the file is written. If the write throws,
-        /// it stays marked in memory. The error goes only to the console, and the result is true
-        /// either way.
+        /// The scene is marked valid and renamed only after the file is written. If the write
+        /// throws, the error goes to the console, the scene is left as it was and the result is
+        /// false.
         /// </summary>
         public bool SaveSceneLayout(int sceneId,string sceneName)
         {
@@ -578,6 +578,7 @@ namespace XSpliteS.SceneModel
                 {
                     Directory.CreateDirectory(path);
                 }
+                saveLayoutFile(sceneId, datafile, sceneName);
                 for (int i = 0; i < m_sceneList[0].Count; i++)
                 {
                     if (m_sceneList[0][i].Id == sceneId)
@@ -587,12 +588,11 @@ namespace XSpliteS.SceneModel
                         break;
                     }
                 }
-
-                saveLayoutFile(sceneId, datafile, sceneName);
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message.ToString());
+                return false;
             }
             return true;
         }
@@ -612,6 +612,7 @@ namespace XSpliteS.SceneModel
                 FileStream fileStream = new FileStream(layoutFileName, FileMode.Open);
                 StreamReader streamReader = new StreamReader(fileStream, Encoding.UTF8);
                 string xmlVal = streamReader.ReadToEnd();
+                fileStream.Close();
                 XmlDocument xmlDoc = new XmlDocument();
                 // With no resolver, DTDs and external references in the file are not fetched while
                 // it is parsed.
@@ -658,9 +659,9 @@ namespace XSpliteS.SceneModel
                         {
                             string param = xnf.Attributes["param"].Value;
                             uint Id = uint.Parse(xnf.Attributes["Id"].Value);
-                            // The device is derived from the Id the same way the save does. phy_ch
-                            // keeps the whole Id, though, not the 1..4 channel, so Id 6 loads as
-                            // device 2 with phy_ch 6. Field 0 of param is not read.
+                            // The device and the 1..4 channel are derived from the Id the same way
+                            // the save does, so Id 6 loads as device 2 with phy_ch 2. Field 0 of
+                            // param is not read.
                             device = ((Id-1) / 4)+1;
                             screenCount = ((int)Id-1) % 4;
                             Model.SMART_LED_OUTPUTCHANNEL smart_out = new Model.SMART_LED_OUTPUTCHANNEL();
@@ -678,7 +679,7 @@ namespace XSpliteS.SceneModel
                                 double hexPosValue = utility.HexPhyicalPos2double((uint)hexpos);
 
                                 smart_out.devId = (uint)device;
-                                smart_out.phy_ch = Id;
+                                smart_out.phy_ch = (uint)screenCount + 1;
                                 smart_out.pix_hsize = dispitchValue;
                                 smart_out.pix_vsize = smart_out.pix_hsize;
                                 smart_out.p_hpos_f = hexPosValue;
@@ -706,10 +707,10 @@ namespace XSpliteS.SceneModel
                                 if (frameValue.Length == 4)
                                 {
                                     double top, bottom, left, right;
-                                    top = double.Parse(frameValue[0]);
-                                    bottom = double.Parse(frameValue[1]);
-                                    left = double.Parse(frameValue[2]);
-                                    right = double.Parse(frameValue[3]);
+                                    top = UtilityDll.MyDoubleParse(frameValue[0]);
+                                    bottom = UtilityDll.MyDoubleParse(frameValue[1]);
+                                    left = UtilityDll.MyDoubleParse(frameValue[2]);
+                                    right = UtilityDll.MyDoubleParse(frameValue[3]);
 
                                     smart_out.vScreemEdge.bezelLeft = left;
                                     smart_out.vScreemEdge.bezelRight = right;
@@ -868,8 +869,6 @@ namespace XSpliteS.SceneModel
                         }
                     } 
                 }
-                fileStream.Close();
-                
                 return true;
             }
             catch (Exception ex) {
