@@ -159,8 +159,8 @@ int64_t GetPrivateProfileString(const wchar16 *section, const wchar16 *key, cons
     return n;
 }
 
-int64_t WritePrivateProfileString(const wchar16 *section, const wchar16 *key, const wchar16 *val,
-                                  const wchar16 *file)
+int WritePrivateProfileString(const wchar16 *section, const wchar16 *key, const wchar16 *val,
+                              const wchar16 *file)
 {
     char *sec = to_utf8(section), *k = to_utf8(key), *v = to_utf8(val), *path = to_utf8(file);
     char *data = read_all(path), *save = NULL;

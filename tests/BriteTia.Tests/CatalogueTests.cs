@@ -1,4 +1,5 @@
 using System.IO;
+using System.Xml;
 using XSpliteS;
 using Xunit;
 
@@ -78,6 +79,12 @@ namespace BriteTia.Tests
             names.LoadFiles(file);
             Assert.Equal("R-main", names.getChannelNameById(4));
             Assert.Equal("R-in", names.getChannelNameById(3));
+
+            // Loading again replaces the devices, so only two are written back.
+            names.updateChannelNametoFile(1, 0, "L-main");
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            Assert.Equal(2, doc.GetElementsByTagName("device").Count);
         }
 
         [Fact]
@@ -85,6 +92,7 @@ namespace BriteTia.Tests
         {
             Assert.Equal(-0.5, UtilityDll.MyDoubleParse("-0.5"));
             Assert.Equal(12, UtilityDll.MyDoubleParse("12"));
+            Assert.Equal(1.2345678901234, UtilityDll.MyDoubleParse("1.2345678901234"), 12);
         }
     }
 }

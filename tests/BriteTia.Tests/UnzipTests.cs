@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using BriteTia.Tools;
 using Xunit;
 
@@ -52,6 +53,25 @@ namespace BriteTia.Tests
             Assert.Equal("CHIP", File.ReadAllText(unzip.GetChipFile()));
             Assert.Equal("FPGA", File.ReadAllText(unzip.GetFPGAFile()));
             Assert.Equal(dest, Path.GetDirectoryName(unzip.GetChipFile()));
+        }
+
+        [Fact]
+        public void UnzipWaitsForAPackageThatTakesSecondsToExtract()
+        {
+            Random random = new Random(1);
+            StringBuilder chip = new StringBuilder();
+            while (chip.Length < 6000000)
+            {
+                chip.Append(random.Next(100000)).Append(' ');
+            }
+            File.WriteAllText(Path.Combine(dir, "fw.bin"), chip.ToString());
+            // PPMd at its highest level takes some seconds to unpack this, past the two-second wait.
+            string package = Pack("big.7z", "-psecret -m0=PPMd -mx=9");
+            unzip.SetPassword("secret");
+
+            Assert.Equal(DoUnZipProcess.UnzipResult.OK, unzip.Unzip(package));
+
+            Assert.Equal(chip.Length, new FileInfo(unzip.GetChipFile()).Length);
         }
 
         [Fact]

@@ -116,9 +116,12 @@ namespace BriteTia
                 {
                     //get ipaddress and port;
                     mIPAddr = strIPPort[0];
-                    // A failed parse leaves mPort at 0, not the default 1000, since TryParse
-                    // always writes its out argument.
-                    int.TryParse(strIPPort[1], out mPort);
+                    // A port that does not parse leaves mPort at its default of 1000.
+                    int port;
+                    if (int.TryParse(strIPPort[1], out port))
+                    {
+                        mPort = port;
+                    }
 
                     // With a server given, KillAll returns at once, so no client programs are
                     // closed.

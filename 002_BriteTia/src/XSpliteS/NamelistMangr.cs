@@ -9,8 +9,7 @@ namespace XSpliteS
         private string _namelist_path_file = "";
         private List<string> _namelist_list = new List<string>();
         /// <summary>
-        /// Static and shared. LoadFiles appends to it without clearing, so loading again adds every
-        /// device a second time.
+        /// Static and shared. LoadFiles clears it and fills it from the file.
         /// </summary>
         static private List<SmartDevice> _device_list = new List<SmartDevice>();
         private static NamelistMangr m_nameListInst = new NamelistMangr();
@@ -25,6 +24,7 @@ namespace XSpliteS
             xmlDoc1.Load(file_path);
             XmlNodeList list = xmlDoc1.GetElementsByTagName("devices");
             _namelist_list.Clear();
+            _device_list.Clear();
             foreach (XmlNode node in list)
             {
                 XmlElement xmlElement = (XmlElement)node;

@@ -14,10 +14,10 @@ namespace XSpliteS
         public static extern bool KillExistConnectionByIPandPort(string ip, int port);
 
         [DllImport("kernel32", EntryPoint = "CreateDirectory", CallingConvention = CallingConvention.StdCall)]
-        public static extern bool Create(string name);
+        public static extern bool Create(string name, IntPtr securityAttributes);
 
         [DllImport("User32", EntryPoint = "MessageBox", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
-        public static extern int MsgBox(string msg);
+        public static extern int MsgBox(IntPtr owner, string msg, string caption, uint type);
 
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace XSpliteS
 
         //写入INI文件 
         [DllImport("kernel32", CharSet = CharSet.Unicode)]
-        private static extern long WritePrivateProfileString(string section, string key, string val, string filePath); //返回0表示失败，非0为成功 
+        private static extern int WritePrivateProfileString(string section, string key, string val, string filePath); //返回0表示失败，非0为成功 
 
         //读取INI文件 
         [DllImport("kernel32", CharSet = CharSet.Unicode)]
@@ -109,7 +109,7 @@ namespace XSpliteS
         {
             int len = str.Length;
             int temp = 0;
-            int sum = 0;
+            double sum = 0;
             char a = '0';
             double sum1 = 0;
             if (len > 0)

@@ -238,12 +238,11 @@ namespace BriteTia.Tools
                 procCmd.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
                 procCmd.Start();
-                string resultStr = "";
-                // Waits at most 2 seconds. A longer run counts as failure and the process is not
-                // stopped.
+                // The output is read to its end first, which waits for 7-Zip however long it runs
+                // and keeps it from stalling on a full pipe.
+                string resultStr = procCmd.StandardOutput.ReadToEnd();
                 if (procCmd.WaitForExit(2000))
                 {
-                    resultStr = procCmd.StandardOutput.ReadToEnd();
                     Console.WriteLine(resultStr);
                     List<string> unzipFileList = new List<string>();
                     this.GetUnzipFile(resultStr, ref unzipFileList);
@@ -271,7 +270,7 @@ namespace BriteTia.Tools
 
         /// <summary>
         /// Runs a 7-Zip listing ("l") rather than an extraction to learn the chip and FPGA file
-        /// names. Returns true on every path that throws no exception.
+        /// names. Returns true when the listing or the unzip folder shows a chip or FPGA file.
         /// </summary>
         public bool UnzipFileList(string zipfile)
         {
@@ -307,12 +306,11 @@ namespace BriteTia.Tools
                 procCmd.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
                 procCmd.Start();
-                string resultStr = "";
+                string resultStr = procCmd.StandardOutput.ReadToEnd();
                 // Clears old paths so whatever is found next belongs to this archive.
                 Reset();
                 if (procCmd.WaitForExit(2000))
                 {
-                    resultStr = procCmd.StandardOutput.ReadToEnd();
                     Console.WriteLine(resultStr);
                     if (this.parseZipFile(resultStr))
                     {
@@ -324,7 +322,7 @@ namespace BriteTia.Tools
                 {
                     return true;
                 }
-                return true; ;
+                return false;
             }
             catch (Exception)
             {
@@ -413,25 +411,22 @@ namespace BriteTia.Tools
                 procCmd.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
                 procCmd.Start();
-                string resultStr = "";
+                string resultStr = procCmd.StandardOutput.ReadToEnd();
                 Reset();
                 if (procCmd.WaitForExit(2000))
                 {
-                    resultStr = procCmd.StandardOutput.ReadToEnd();
                     Console.WriteLine(resultStr);
                     if (resultStr.Contains("Wrong password"))
                     {
                         return UnzipResult.InvalidPassword;
                     }
-                    // Since UnzipFileList returns true unless it throws, reaching here normally
-                    // gives OK.
                     if (this.UnzipFileList(zipfile))
                     {
                         LogMnger.GetInst().WriteLog("Unzip Result:\r\n" + resultStr);
                         return UnzipResult.OK; ;
                     }
                 }
-                // Fallback when 7-Zip did not finish within 2 seconds: scan the extraction folder
+                // Fallback when the listing shows no chip or FPGA file: scan the extraction folder
                 // directly.
                 if(this.checkValidFiles())
                 {
