@@ -382,6 +382,7 @@ namespace XSpliteS.SceneModel
 							String frameString  = item.Attributes["dotPitch"].Value.ToString();
 
 							int devid = (int)(((id - 1) / 4) + 1);
+							uint chid = ((id - 1) % 4) + 1;
 							SMART_LED_OUTPUTCHANNEL banner = new SMART_LED_OUTPUTCHANNEL();
 							String[] attr = param.Split(',');
 							if (attr.Length == 16)
@@ -394,7 +395,7 @@ namespace XSpliteS.SceneModel
 
 
 								banner.devId = (uint)devid;
-								banner.phy_ch = ((id - 1) % 4) + 1;
+								banner.phy_ch = chid;
 								banner.pix_hsize = dotPitchValue;
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
@@ -440,7 +441,7 @@ namespace XSpliteS.SceneModel
 								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
 
 								banner.devId = (uint)devid;
-								banner.phy_ch = ((id - 1) % 4) + 1;
+								banner.phy_ch = chid;
 								banner.pix_hsize = dotPitchValue;
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
@@ -484,7 +485,7 @@ namespace XSpliteS.SceneModel
 								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
 
 								banner.devId = (uint)devid;
-								banner.phy_ch = ((id - 1) % 4) + 1;
+								banner.phy_ch = chid;
 								banner.pix_hsize = dotPitchValue;
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
