@@ -167,17 +167,17 @@ namespace BriteTia.Tests
             Assert.True(FileSoftScene.GetInst().SaveLayoutFile("wall"));
             SeldeNexSDK sdk = SeldeNexSDK.GetInst();
             SeldeNexModel.GetInst().m_devNextLink.Clear();
-            sdk.m_devRresoluion.Clear();
+            sdk.m_devResolution.Clear();
 
             Assert.True(FileSoftScene.GetInst().LoadLayoutFromFile(Path.Combine(dir, "Layout", "wall.xml")));
 
             Assert.Equal(3, sdk.m_smartOutputChannel.Count);
             Assert.Equal(1u, sdk.m_smartOutputChannel[2].phy_ch);
             Assert.Equal(103, sdk.m_smartOutputChannel[1].p_hpos_f);
-            Assert.Equal(1, sdk.m_smartOutputChannel[1].vScreemEdge.bezelLeft);
-            Assert.Equal(new uint[] { 1, 2 }, sdk.m_devRresoluion.Keys);
-            Assert.Equal(2u, sdk.m_devRresoluion[2].devId);
-            Assert.Equal(1920, sdk.m_devRresoluion[2].DE_LENGTH);
+            Assert.Equal(1, sdk.m_smartOutputChannel[1].vScreenEdge.bezelLeft);
+            Assert.Equal(new uint[] { 1, 2 }, sdk.m_devResolution.Keys);
+            Assert.Equal(2u, sdk.m_devResolution[2].devId);
+            Assert.Equal(1920, sdk.m_devResolution[2].DE_LENGTH);
             EnumDeviceMode mode = EnumDeviceMode.DeviceMode_MainDevice;
             Assert.True(sdk.GetDeviceMode(2, ref mode));
             Assert.Equal(EnumDeviceMode.DeviceMode_SubDevice, mode);

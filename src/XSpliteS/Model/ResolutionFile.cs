@@ -20,7 +20,7 @@ namespace XSpliteS.Model
         {
             public int H_FrontPorch;
             public int V_FrontPorch;
-            public int PIXELREATE;
+            public int PIXELRATE;
             public int LINERATE;
             public int DE_HEIGHT;
             public int DE_LENGTH;
@@ -38,7 +38,7 @@ namespace XSpliteS.Model
                 SMART_RESOLUTIONEX res = new SMART_RESOLUTIONEX();
                 res.H_FrontPorch = H_FrontPorch;
                 res.V_FrontPorch = V_FrontPorch;
-                res.PIXELREATE = PIXELREATE;
+                res.PIXELRATE = PIXELRATE;
                 res.LINERATE = LINERATE;
                 res.DE_HEIGHT = DE_HEIGHT;
                 res.DE_LENGTH = DE_LENGTH;
@@ -70,7 +70,7 @@ namespace XSpliteS.Model
                 {
                     pixel.H_FrontPorch = int.Parse(item.GetAttribute("H_FrontPorch"));
                     pixel.V_FrontPorch = int.Parse(item.GetAttribute("V_FrontPorch"));
-                    pixel.PIXELREATE = int.Parse(item.GetAttribute("PIXELREATE"));
+                    pixel.PIXELRATE = int.Parse(item.GetAttribute("PIXELREATE"));
                     pixel.LINERATE = int.Parse(item.GetAttribute("LINERATE"));
                     pixel.DE_HEIGHT = int.Parse(item.GetAttribute("DE_HEIGHT"));
                     pixel.DE_LENGTH = int.Parse(item.GetAttribute("DE_LENGTH"));

@@ -10,7 +10,7 @@ namespace XSpliteS.Model
     {
         private static SeldeNexSDK m_sdkInst = new SeldeNexSDK();
         public List<SMART_LED_OUTPUTCHANNEL> m_smartOutputChannel = new List<SMART_LED_OUTPUTCHANNEL>();
-        public Dictionary<uint, SMART_RESOLUTIONEX> m_devRresoluion = new Dictionary<uint, SMART_RESOLUTIONEX>();
+        public Dictionary<uint, SMART_RESOLUTIONEX> m_devResolution = new Dictionary<uint, SMART_RESOLUTIONEX>();
         public List<SMART_WINCONTEXT> m_smartWindowList = new List<SMART_WINCONTEXT>();
         private Dictionary<uint, EnumDeviceMode> m_devMode = new Dictionary<uint, EnumDeviceMode>();
 
@@ -37,14 +37,14 @@ namespace XSpliteS.Model
 
         public void AddDevResolution(uint devId, SMART_RESOLUTIONEX res)
         {
-            m_devRresoluion[devId] = res;
+            m_devResolution[devId] = res;
         }
 
         /// <summary>
         /// Fills devIds with the chain of linked devices that devId belongs to, from the device that
         /// no other links to, along the next links. False for an unknown device.
         /// </summary>
-        public bool GetLinedDevicesList(uint devId, ref List<uint> devIds)
+        public bool GetLinkedDevicesList(uint devId, ref List<uint> devIds)
         {
             Dictionary<uint, uint> links = SeldeNexModel.GetInst().m_devNextLink;
             devIds.Clear();

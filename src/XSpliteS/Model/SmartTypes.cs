@@ -34,7 +34,7 @@ namespace XSpliteS.Model
         public uint mirror;
         public uint rotation;
         public uint displayMode;
-        public SMART_SCREEN_EDGE vScreemEdge;
+        public SMART_SCREEN_EDGE vScreenEdge;
     }
 
     /// <summary>
@@ -64,7 +64,7 @@ namespace XSpliteS.Model
         public uint devId;
         public int H_FrontPorch;
         public int V_FrontPorch;
-        public int PIXELREATE;
+        public int PIXELRATE;
         public int LINERATE;
         public int DE_HEIGHT;
         public int DE_LENGTH;

@@ -8,22 +8,22 @@ namespace XSpliteS.Model
     /// </summary>
     public static class utility
     {
-        public static uint PhyicalPos2Hex(double mm)
+        public static uint PhysicalPos2Hex(double mm)
         {
             return (uint)(int)Math.Round(mm * 65536);
         }
 
-        public static double HexPhyicalPos2double(uint hex)
+        public static double HexPhysicalPos2double(uint hex)
         {
             return (int)hex / 65536.0;
         }
 
-        public static uint DispitchPhyicalTo100Int(double pitch)
+        public static uint DispitchPhysicalTo1000Int(double pitch)
         {
             return (uint)Math.Round(pitch * 1000);
         }
 
-        public static double To1000Int_DispitchPhyical(int pitch)
+        public static double To1000Int_DispitchPhysical(int pitch)
         {
             return pitch / 1000.0;
         }

@@ -82,7 +82,7 @@ namespace XSpliteS.SceneModel
 					// LoadLayoutFromFile.
 					param = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10}",
 						pixel.H_FrontPorch, pixel.V_FrontPorch,
-						pixel.PIXELREATE, pixel.LINERATE,
+						pixel.PIXELRATE, pixel.LINERATE,
 						pixel.DE_HEIGHT, pixel.DE_LENGTH,
 						pixel.VSYNCWIDTH, pixel.HSYNCWIDTH,
 						pixel.HPOLARITY, pixel.VPOLARITY,
@@ -141,18 +141,18 @@ namespace XSpliteS.SceneModel
 				outPutChannel.displayMode = (uint)mon.displayMode;				//0--3
 				outPutChannel.devId = (uint)devid;
 
-				uint pitch = utility.DispitchPhyicalTo100Int(outPutChannel.pix_hsize);
+				uint pitch = utility.DispitchPhysicalTo1000Int(outPutChannel.pix_hsize);
 				
 				//位置设置调整归零。
 
-				uint tmpint = utility.PhyicalPos2Hex(outPutChannel.p_hpos_f);
+				uint tmpint = utility.PhysicalPos2Hex(outPutChannel.p_hpos_f);
 				
 				// Positions are stored as high and low 16-bit halves, and loading rebuilds them as
 				// (high<<16)+low. For example, 0x00012345 gives 1 and 0x2345.
 				uint hhp = (tmpint>>16) & 0xffff;
 				uint llp = (tmpint ) & 0xffff;
 							 
-				tmpint = utility.PhyicalPos2Hex(outPutChannel.p_vpos_f);
+				tmpint = utility.PhysicalPos2Hex(outPutChannel.p_vpos_f);
 
 				uint hvp = (tmpint>>16) & 0xffff;
 				uint lvp = (tmpint) & 0xffff;
@@ -278,7 +278,7 @@ namespace XSpliteS.SceneModel
 				item.win_vstart = startPy;
 				item.win_vend = startPy + inputheight;
 
-				SeldeNexSDK.GetInst().GetLinedDevicesList(useDevId, ref devIds);
+				SeldeNexSDK.GetInst().GetLinkedDevicesList(useDevId, ref devIds);
 				item.devId = useDevId;
 				
 				// A window with devId 0 still gets an empty Window element. Loading skips it
@@ -300,19 +300,19 @@ namespace XSpliteS.SceneModel
 					windowNode.SetAttribute("devId", para);
 
 		
-					uint tmpint = utility.PhyicalPos2Hex(item.win_hstart);
+					uint tmpint = utility.PhysicalPos2Hex(item.win_hstart);
 					uint hshp = (tmpint >> 16) & 0xffff;
 					uint hlshp = tmpint & 0xffff;
 
-					tmpint = utility.PhyicalPos2Hex(item.win_vstart);
+					tmpint = utility.PhysicalPos2Hex(item.win_vstart);
 					uint vshp = (tmpint >> 16) & 0xffff;
 					uint vlshp = tmpint & 0xffff;
 
-					tmpint = utility.PhyicalPos2Hex(item.win_hend);
+					tmpint = utility.PhysicalPos2Hex(item.win_hend);
 					uint hehp = (tmpint >> 16) & 0xffff;
 					uint hlehp = tmpint & 0xffff;
 
-					tmpint = utility.PhyicalPos2Hex(item.win_vend);
+					tmpint = utility.PhysicalPos2Hex(item.win_vend);
 					uint vehp = (tmpint >> 16) & 0xffff;
 					uint vlehp = tmpint & 0xffff;
 
@@ -391,7 +391,7 @@ namespace XSpliteS.SceneModel
 								// the loop, from the last monitor read, is reused as the pixel
 								// size of every window; it is 0 when no monitor was read.
 								dotPitchValue = UtilityDll.MyDoubleParse(attr[1]);
-								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
+								dotPitchValue = utility.To1000Int_DispitchPhysical((int)dotPitchValue);
 
 
 								banner.devId = (uint)devid;
@@ -400,11 +400,11 @@ namespace XSpliteS.SceneModel
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
 
-								banner.p_hpos_f = utility.HexPhyicalPos2double(tmp);
+								banner.p_hpos_f = utility.HexPhysicalPos2double(tmp);
 								banner.p_hpos = tmp;
 
 								tmp = (uint.Parse(attr[7]) << 16) + uint.Parse(attr[8]);
-								banner.p_vpos_f = utility.HexPhyicalPos2double(tmp);
+								banner.p_vpos_f = utility.HexPhysicalPos2double(tmp);
 								banner.p_vpos = tmp;
 
 
@@ -426,10 +426,10 @@ namespace XSpliteS.SceneModel
 									double bottom = UtilityDll.MyDoubleParse(frameAttr[1]);
 									double left = UtilityDll.MyDoubleParse(frameAttr[2]);
 									double right = UtilityDll.MyDoubleParse(frameAttr[3]);
-									banner.vScreemEdge.bezelLeft = left;
-									banner.vScreemEdge.bezelRight = right;
-									banner.vScreemEdge.bezelTop = top;
-									banner.vScreemEdge.bezelBottom = bottom;
+									banner.vScreenEdge.bezelLeft = left;
+									banner.vScreenEdge.bezelRight = right;
+									banner.vScreenEdge.bezelTop = top;
+									banner.vScreenEdge.bezelBottom = bottom;
 
 								}
 								sdk.m_smartOutputChannel.Add(banner);
@@ -438,7 +438,7 @@ namespace XSpliteS.SceneModel
 							{
 							   //15 参数
 								dotPitchValue = UtilityDll.MyDoubleParse(attr[1]);
-								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
+								dotPitchValue = utility.To1000Int_DispitchPhysical((int)dotPitchValue);
 
 								banner.devId = (uint)devid;
 								banner.phy_ch = chid;
@@ -446,11 +446,11 @@ namespace XSpliteS.SceneModel
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
 
-								banner.p_hpos_f = utility.HexPhyicalPos2double(tmp);
+								banner.p_hpos_f = utility.HexPhysicalPos2double(tmp);
 								banner.p_hpos = tmp;
 
 								tmp = (uint.Parse(attr[7]) << 16) + uint.Parse(attr[8]);
-								banner.p_vpos_f = utility.HexPhyicalPos2double(tmp);
+								banner.p_vpos_f = utility.HexPhysicalPos2double(tmp);
 								banner.p_vpos = tmp;
 
 
@@ -470,10 +470,10 @@ namespace XSpliteS.SceneModel
 									double bottom = UtilityDll.MyDoubleParse(frameAttr[1]);
 									double left = UtilityDll.MyDoubleParse(frameAttr[2]);
 									double right = UtilityDll.MyDoubleParse(frameAttr[3]);
-									banner.vScreemEdge.bezelLeft = left;
-									banner.vScreemEdge.bezelRight = right;
-									banner.vScreemEdge.bezelTop = top;
-									banner.vScreemEdge.bezelBottom = bottom;
+									banner.vScreenEdge.bezelLeft = left;
+									banner.vScreenEdge.bezelRight = right;
+									banner.vScreenEdge.bezelTop = top;
+									banner.vScreenEdge.bezelBottom = bottom;
 
 								}
 								sdk.m_smartOutputChannel.Add(banner);
@@ -482,7 +482,7 @@ namespace XSpliteS.SceneModel
 							{
 								//一共14参数
 								dotPitchValue = UtilityDll.MyDoubleParse(attr[1]);
-								dotPitchValue = utility.To1000Int_DispitchPhyical((int)dotPitchValue);
+								dotPitchValue = utility.To1000Int_DispitchPhysical((int)dotPitchValue);
 
 								banner.devId = (uint)devid;
 								banner.phy_ch = chid;
@@ -490,11 +490,11 @@ namespace XSpliteS.SceneModel
 								banner.pix_vsize = dotPitchValue;
 								uint tmp = (uint.Parse(attr[5]) << 16) + uint.Parse(attr[6]);
 
-								banner.p_hpos_f = utility.HexPhyicalPos2double(tmp);
+								banner.p_hpos_f = utility.HexPhysicalPos2double(tmp);
 								banner.p_hpos = tmp;
 
 								tmp = (uint.Parse(attr[7]) << 16) + uint.Parse(attr[8]);
-								banner.p_vpos_f = utility.HexPhyicalPos2double(tmp);
+								banner.p_vpos_f = utility.HexPhysicalPos2double(tmp);
 								banner.p_vpos = tmp;
 
 								banner.h_start = uint.Parse(attr[9]);
@@ -513,10 +513,10 @@ namespace XSpliteS.SceneModel
 									double bottom = UtilityDll.MyDoubleParse(frameAttr[1]);
 									double left = UtilityDll.MyDoubleParse(frameAttr[2]);
 									double right = UtilityDll.MyDoubleParse(frameAttr[3]);
-									banner.vScreemEdge.bezelLeft = left;
-									banner.vScreemEdge.bezelRight = right;
-									banner.vScreemEdge.bezelTop = top;
-									banner.vScreemEdge.bezelBottom = bottom;
+									banner.vScreenEdge.bezelLeft = left;
+									banner.vScreenEdge.bezelRight = right;
+									banner.vScreenEdge.bezelTop = top;
+									banner.vScreenEdge.bezelBottom = bottom;
 
 								}
 								sdk.m_smartOutputChannel.Add(banner);
@@ -538,7 +538,7 @@ namespace XSpliteS.SceneModel
 
 				if (resolutionNode != null)
 				{
-					sdk.m_devRresoluion.Clear();
+					sdk.m_devResolution.Clear();
 					foreach (XmlNode item in resolutionNode)
 					{
 						if (item.Attributes.Count > 0)
@@ -553,7 +553,7 @@ namespace XSpliteS.SceneModel
 								SMART_RESOLUTIONEX resolutionItem = new SMART_RESOLUTIONEX();
 								pixel.H_FrontPorch = int.Parse(attr[0]);
 								pixel.V_FrontPorch = int.Parse(attr[1]);
-								pixel.PIXELREATE = int.Parse(attr[2]);
+								pixel.PIXELRATE = int.Parse(attr[2]);
 								pixel.LINERATE = int.Parse(attr[3]);
 								pixel.DE_HEIGHT = int.Parse(attr[4]);
 								pixel.DE_LENGTH = int.Parse(attr[5]);
@@ -642,7 +642,7 @@ namespace XSpliteS.SceneModel
 								truewin.WinId = winId;
 								truewin.SourceId = int.Parse(attr[1]);
 
-								truewin.pix_hsize_h = (int)utility.DispitchPhyicalTo100Int(dotPitchValue);
+								truewin.pix_hsize_h = (int)utility.DispitchPhysicalTo1000Int(dotPitchValue);
 								truewin.pix_hsize_l = 0;
 								truewin.pix_vsize_h = (int)truewin.pix_hsize_h;
 								truewin.pix_vsize_l = 0;
@@ -651,20 +651,20 @@ namespace XSpliteS.SceneModel
 								// the id, 1 the source, 2-5 the pixel size, and positions begin at
 								// 6.
 								int tmp = (int.Parse(attr[6]) << 16) + int.Parse(attr[7]);
-								truewin.win_hstart = (double)utility.HexPhyicalPos2double((uint)tmp);
+								truewin.win_hstart = (double)utility.HexPhysicalPos2double((uint)tmp);
 
 								tmp = (int.Parse(attr[8]) << 16) + int.Parse(attr[9]);
-								truewin.win_vstart = (double)utility.HexPhyicalPos2double((uint)tmp);
+								truewin.win_vstart = (double)utility.HexPhysicalPos2double((uint)tmp);
 
 								tmp = (int.Parse(attr[10]) << 16) + int.Parse(attr[11]);
-								truewin.win_hend = (double)utility.HexPhyicalPos2double((uint)tmp);
+								truewin.win_hend = (double)utility.HexPhysicalPos2double((uint)tmp);
 								tmp = (int.Parse(attr[12]) << 16) + int.Parse(attr[13]);
-								truewin.win_vend = (double)utility.HexPhyicalPos2double((uint)tmp);
+								truewin.win_vend = (double)utility.HexPhysicalPos2double((uint)tmp);
 									truewin.win_full = int.Parse(attr[14]);
 								List<uint> devIds = new List<uint>();
 								// A window is kept only when its linked device list can be found.
 								// Its devId is then replaced by the first device in that list.
-								if (sdk.GetLinedDevicesList(truewin.devId, ref devIds))
+								if (sdk.GetLinkedDevicesList(truewin.devId, ref devIds))
 								{
 									truewin.devId = (uint)devIds[0];// the first init device id
 									SeldeNexSDK.GetInst().m_smartWindowList.Add(truewin);

@@ -39,7 +39,7 @@ namespace XSpliteS.SceneModel
         
             public int devOutputType;
 
-            public Dictionary<uint, SMART_RESOLUTIONEX> m_devRresoluion = new Dictionary<uint, SMART_RESOLUTIONEX>();
+            public Dictionary<uint, SMART_RESOLUTIONEX> m_devResolution = new Dictionary<uint, SMART_RESOLUTIONEX>();
             public List<SMART_LED_OUTPUTCHANNEL> smartOutputChannel = new List<SMART_LED_OUTPUTCHANNEL>();
             public List<SMART_DeviceMode> smartDeviceMode = new List<SMART_DeviceMode>();
             public List<SMART_WINCONTEXT> smartWindowList = new List<SMART_WINCONTEXT>();
@@ -311,7 +311,7 @@ namespace XSpliteS.SceneModel
                 // written only when the selected resolution Id is found. If it is missing, loading
                 // the file registers no resolution.
                 backValue = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10}", pinfo.H_FrontPorch, pinfo.V_FrontPorch,
-                                                                                   pinfo.PIXELREATE, pinfo.LINERATE,
+                                                                                   pinfo.PIXELRATE, pinfo.LINERATE,
                                                                                    pinfo.DE_HEIGHT, pinfo.DE_LENGTH,
                                                                                    pinfo.VSYNCWIDTH, pinfo.HSYNCWIDTH,
                                                                                    pinfo.HPOLARITY, pinfo.VPOLARITY, pinfo.RefreshRate);
@@ -361,19 +361,19 @@ namespace XSpliteS.SceneModel
                 smart_output.displayMode = (uint)tMonitors.displayMode;
                 smart_output.devId = (uint)groupId;
 
-                uint dispitchValue = utility.DispitchPhyicalTo100Int(smart_output.pix_hsize);
+                uint dispitchValue = utility.DispitchPhysicalTo1000Int(smart_output.pix_hsize);
 
                 uint fpga_precision_h = 0x00000000;
                 uint fpga_precision_v = dispitchValue;
                 uint driverAdvance = fpga_precision_v;
                 uint fpga_precision = fpga_precision_h;
                 uint HorPosHigh, HorPosLow, VerPosHigh, VerPosLow;
-                uint hex_hpos = utility.PhyicalPos2Hex(smart_output.p_hpos_f);
+                uint hex_hpos = utility.PhysicalPos2Hex(smart_output.p_hpos_f);
                 // The 32-bit position is split into two 16-bit fields. For example, 74565
                 // (0x12345) gives high 1 and low 9029 (0x2345).
                 HorPosHigh = ((hex_hpos >> 16) & 0xffff);
                 HorPosLow = (hex_hpos & 0xffff);
-                hex_hpos = utility.PhyicalPos2Hex(smart_output.p_vpos_f);
+                hex_hpos = utility.PhysicalPos2Hex(smart_output.p_vpos_f);
                 VerPosHigh = ((hex_hpos >> 16) & 0xffff);
                 VerPosLow = (hex_hpos & 0xffff); 
 
@@ -511,10 +511,10 @@ namespace XSpliteS.SceneModel
                 if (tempDevid != -1)
                 {
                     backValue = "";
-                    uint hpos =  utility.PhyicalPos2Hex(smart_winContext.win_hstart);
-                    uint vpos = utility.PhyicalPos2Hex(smart_winContext.win_vstart);
-                    uint hend = utility.PhyicalPos2Hex(smart_winContext.win_hend);
-                    uint vend = utility.PhyicalPos2Hex(smart_winContext.win_vend);
+                    uint hpos =  utility.PhysicalPos2Hex(smart_winContext.win_hstart);
+                    uint vpos = utility.PhysicalPos2Hex(smart_winContext.win_vstart);
+                    uint hend = utility.PhysicalPos2Hex(smart_winContext.win_hend);
+                    uint vend = utility.PhysicalPos2Hex(smart_winContext.win_vend);
 
                     uint HStartHigh, HStartLow, VStartHigh, VStartLow, HEndHigh, HEndLow, VEndHigh, VEndLow;
 
@@ -670,13 +670,13 @@ namespace XSpliteS.SceneModel
                             {
                                 double dispitchValue =0;
                                 int pxValue = int.Parse(splitArray[1]);
-                                dispitchValue =  utility.To1000Int_DispitchPhyical(pxValue);
+                                dispitchValue =  utility.To1000Int_DispitchPhysical(pxValue);
                                 // Each position was saved as two 16-bit halves and is rebuilt
                                 // here. For example, high 1 and low 9029 give (1 << 16) + 9029 =
                                 // 74565. A high half of 0x8000 or more makes the int negative, but
                                 // the cast to uint keeps the same bits.
                                 int hexpos = (int.Parse(splitArray[5]) << 16) + int.Parse(splitArray[6]);
-                                double hexPosValue = utility.HexPhyicalPos2double((uint)hexpos);
+                                double hexPosValue = utility.HexPhysicalPos2double((uint)hexpos);
 
                                 smart_out.devId = (uint)device;
                                 smart_out.phy_ch = (uint)screenCount + 1;
@@ -686,7 +686,7 @@ namespace XSpliteS.SceneModel
                                 smart_out.p_hpos = (uint)hexpos;
 
                                 hexpos = (int.Parse(splitArray[7]) << 16) + int.Parse(splitArray[8]);
-                                hexPosValue = utility.HexPhyicalPos2double((uint)hexpos);
+                                hexPosValue = utility.HexPhysicalPos2double((uint)hexpos);
                                 smart_out.p_vpos_f = hexPosValue;
                                 smart_out.p_vpos = (uint)hexpos;
 
@@ -712,10 +712,10 @@ namespace XSpliteS.SceneModel
                                     left = UtilityDll.MyDoubleParse(frameValue[2]);
                                     right = UtilityDll.MyDoubleParse(frameValue[3]);
 
-                                    smart_out.vScreemEdge.bezelLeft = left;
-                                    smart_out.vScreemEdge.bezelRight = right;
-                                    smart_out.vScreemEdge.bezelTop = top;
-                                    smart_out.vScreemEdge.bezelBottom = bottom;
+                                    smart_out.vScreenEdge.bezelLeft = left;
+                                    smart_out.vScreenEdge.bezelRight = right;
+                                    smart_out.vScreenEdge.bezelTop = top;
+                                    smart_out.vScreenEdge.bezelBottom = bottom;
 
                                 }
                                 deviceScene.smartOutputChannel.Add(smart_out);
@@ -741,13 +741,13 @@ namespace XSpliteS.SceneModel
                             {
                                 // Each valid resolution element replaces what was there before, so
                                 // the last one in the file wins.
-                                deviceScene.m_devRresoluion.Clear();
+                                deviceScene.m_devResolution.Clear();
                                 Model.ResolutionFile.PIXEL_INFO pixel_info = new Model.ResolutionFile.PIXEL_INFO();
                                 Model.SMART_RESOLUTIONEX smart_reso = new Model.SMART_RESOLUTIONEX();
 
                                 pixel_info.H_FrontPorch = int.Parse(arrayVal[0]);
                                 pixel_info.V_FrontPorch = int.Parse(arrayVal[1]);
-                                pixel_info.PIXELREATE = int.Parse(arrayVal[2]);
+                                pixel_info.PIXELRATE = int.Parse(arrayVal[2]);
                                 pixel_info.LINERATE = int.Parse(arrayVal[3]);
                                 pixel_info.DE_HEIGHT = int.Parse(arrayVal[4]);
                                 pixel_info.DE_LENGTH = int.Parse(arrayVal[5]);
@@ -842,23 +842,23 @@ namespace XSpliteS.SceneModel
                                         }
 
                                         int hexpos = (int.Parse(splitArray[6]) << 16) + int.Parse(splitArray[7]);
-                                        double hexPosValue = utility.HexPhyicalPos2double((uint)hexpos);
+                                        double hexPosValue = utility.HexPhysicalPos2double((uint)hexpos);
 
                                         smart_windctx.win_hstart = hexPosValue;
 
 
                                         hexpos = (int.Parse(splitArray[8]) << 16) + int.Parse(splitArray[9]);
-                                        hexPosValue = utility.HexPhyicalPos2double((uint)hexpos);
+                                        hexPosValue = utility.HexPhysicalPos2double((uint)hexpos);
 
                                         smart_windctx.win_vstart = hexPosValue;
 
                                         hexpos = (int.Parse(splitArray[10]) << 16) + int.Parse(splitArray[11]);
-                                        hexPosValue = utility.HexPhyicalPos2double((uint)hexpos);
+                                        hexPosValue = utility.HexPhysicalPos2double((uint)hexpos);
                                         smart_windctx.win_hend = hexPosValue;
 
 
                                         hexpos = (int.Parse(splitArray[12]) << 16) + int.Parse(splitArray[13]);
-                                       hexPosValue = utility.HexPhyicalPos2double((uint)hexpos);
+                                       hexPosValue = utility.HexPhysicalPos2double((uint)hexpos);
                                         smart_windctx.win_vend = hexPosValue;
 
                                         smart_windctx.win_full = int.Parse(splitArray[14]);
