@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Diagnostics;
-using BriteTia;
-using BriteTia.Tools;
-using System.Windows.Interop;
 
 
 
@@ -20,7 +17,7 @@ namespace BriteTia.Tools
     //7z x test.zip -p"123456" 用密码"123456"解压test.zip到当前路径
     class DoUnZipProcess
     {
-        private static DoUnZipProcess m_vInstall = new DoUnZipProcess();
+        private static DoUnZipProcess m_doUnZipInstance = new DoUnZipProcess();
 
         public string m_curDir;
         private string m_unzip_exe_path;
@@ -56,7 +53,7 @@ namespace BriteTia.Tools
 
         public static DoUnZipProcess GetInst()
         {
-            return m_vInstall;
+            return m_doUnZipInstance;
         }
 
         private void DelDir_Pri(string destDir)
@@ -101,8 +98,6 @@ namespace BriteTia.Tools
             {
                 if (Directory.Exists(m_curUnzipDir))
                 {
-                    string eunzipCompleteDir = m_curUnzipDir + m_zipFileName;
-
                     if (File.Exists(m_strChipFile))
                     {
                         File.Delete(m_strChipFile);
@@ -186,11 +181,9 @@ namespace BriteTia.Tools
             if (!resultStr.Contains("error"))
             {
                 string[] splitStr = new string[] { "\r\n" };
-                string[] splitStr1 = new string[] { " " };
                 string[] strArrayResultLine = resultStr.Split(splitStr, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string str in strArrayResultLine)
                 {
-                    string[] words = str.Split(splitStr1, StringSplitOptions.RemoveEmptyEntries);
                     if ("everything is ok" == str)
                     {
                         files.Add(str);
@@ -207,7 +200,7 @@ namespace BriteTia.Tools
       /// Extracts with a dummy password and returns true only when 7-Zip reports "Everything is
       /// Ok". Unzip treats true as NoCryptedZipFile. Also sets m_zipFile and m_zipFileName.
       /// </summary>
-      public  bool checkFileIsEncryped(string zipfile)
+      public  bool checkFileIsNotEncrypted(string zipfile)
         {
             try
             {
@@ -218,17 +211,15 @@ namespace BriteTia.Tools
                 m_zipFileName = zipfile.Substring(zipNamePos + 1, zipExtIdx - zipNamePos - 1);
 
                 m_zipFile = zipfile;
-                string dirPath = zipfile.Substring(0, zipNamePos + 1);
                 string testPassword = "`";
 
-                string tsetCmdExe = "";
-                tsetCmdExe = string.Format("x \"{0}\" -o\"{1}\" -p{2} -y", zipfile, m_curUnzipDir, testPassword);
-                Win32.OutputDebugStringW("exe_cmd:" + tsetCmdExe);
+                string testCmdExe = string.Format("x \"{0}\" -o\"{1}\" -p{2} -y", zipfile, m_curUnzipDir, testPassword);
+                Win32.OutputDebugStringW("exe_cmd:" + testCmdExe);
                 Process procCmd = new Process();
                 //exe full path 
                 procCmd.StartInfo.FileName = m_unzip_exe_path;
                 //exe params
-                procCmd.StartInfo.Arguments = tsetCmdExe;
+                procCmd.StartInfo.Arguments = testCmdExe;
 
                 procCmd.StartInfo.CreateNoWindow = true;
                 procCmd.StartInfo.RedirectStandardOutput = true;
@@ -276,13 +267,8 @@ namespace BriteTia.Tools
         {
             try
             {
-                int zipExtIdx = zipfile.LastIndexOf(".");
-                int zipNamePos = zipfile.LastIndexOf('\\');
-                string dirPath = zipfile.Substring(0, zipNamePos + 1);
-
                 string pass = @"<ARCHIVE_PASSWORD>";
-                string exeCmd = string.Format("-o {0} -d {1}", zipfile, m_curUnzipDir);
-                exeCmd = string.Format("l \"{0}\" -o\"{1}\" -p{2} -y", zipfile, m_curUnzipDir, pass);
+                string exeCmd = string.Format("l \"{0}\" -o\"{1}\" -p{2} -y", zipfile, m_curUnzipDir, pass);
                 // A user password replaces the built-in one. Quotes are stripped because the value
                 // is wrapped in quotes on the command line.
                 if (m_password.Length >= 1)
@@ -315,7 +301,7 @@ namespace BriteTia.Tools
                     if (this.parseZipFile(resultStr))
                     {
                         LogMnger.GetInst().WriteLog("Unzip Result:\r\n" + resultStr);
-                        return true; ;
+                        return true;
                     }
                 }
                 if(this.checkValidFiles())
@@ -381,15 +367,14 @@ namespace BriteTia.Tools
 
              
                 // Extraction with the dummy password succeeded, so the archive does not need one.
-                if (checkFileIsEncryped(zipfile))
+                if (checkFileIsNotEncrypted(zipfile))
                 {
                     return UnzipResult.NoCryptedZipFile;
                 }
                
 
                 string pass = @"<ARCHIVE_PASSWORD>";
-                string exeCmd = string.Format("-o {0} -d {1}", zipfile, m_curUnzipDir);
-                exeCmd = string.Format("x \"{0}\" -o\"{1}\" -p{2} -y", zipfile, m_curUnzipDir, pass);
+                string exeCmd = string.Format("x \"{0}\" -o\"{1}\" -p{2} -y", zipfile, m_curUnzipDir, pass);
                 if (m_password.Length >= 1)
                 {
                     pass = m_password.Trim().Replace("\"", "");
@@ -423,7 +408,7 @@ namespace BriteTia.Tools
                     if (this.UnzipFileList(zipfile))
                     {
                         LogMnger.GetInst().WriteLog("Unzip Result:\r\n" + resultStr);
-                        return UnzipResult.OK; ;
+                        return UnzipResult.OK;
                     }
                 }
                 // Fallback when the listing shows no chip or FPGA file: scan the extraction folder

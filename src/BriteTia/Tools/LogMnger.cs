@@ -10,7 +10,7 @@ namespace BriteTia.Tools
     /// </summary>
     class LogMnger
     {
-        private static LogMnger m_LogMngerInstall = new LogMnger();
+        private static LogMnger m_LogMngerInstance = new LogMnger();
         //Log Writer
         private FileStream m_fs;
         private StreamWriter m_sw;
@@ -59,7 +59,7 @@ namespace BriteTia.Tools
 
         public static LogMnger GetInst()
         {
-            return m_LogMngerInstall;
+            return m_LogMngerInstance;
         }
         public void WriteLog(string log)
         {
