@@ -77,8 +77,8 @@ namespace XSpliteS
                     if ("facturer" == childNode.Name)
                     {
                         XmlElement xmlElement1 = (XmlElement)childNode;
-                        XmlNodeList newList_tt = xmlElement1.ChildNodes;
-                        Console.WriteLine("modelList= " + newList_tt.Count.ToString());
+                        XmlNodeList modelNodes = xmlElement1.ChildNodes;
+                        Console.WriteLine("modelList= " + modelNodes.Count.ToString());
 
                         Facturer tempFacturer = new Facturer();
 
@@ -89,33 +89,33 @@ namespace XSpliteS
                         }
                         // Added before its models are read, so models fill this same object.
                         facturerList_.Add(tempFacturer);
-                        foreach (XmlNode childNodettt in newList_tt) //获取子节点 
+                        foreach (XmlNode modelNode in modelNodes) //获取子节点 
                         {
-                            Console.WriteLine(childNodettt.Name);
+                            Console.WriteLine(modelNode.Name);
 
-                            if ("model" == childNodettt.Name)
+                            if ("model" == modelNode.Name)
                             {
                                 temp_monitor = new cls_monitors();
                                 // Every model attribute must be present; a missing one throws
                                 // here. Decimal values go through MyDoubleParse, whole numbers
                                 // through Int32.Parse.
-                                temp_monitor.Id = Int32.Parse(childNodettt.Attributes["Id"].Value);
+                                temp_monitor.Id = Int32.Parse(modelNode.Attributes["Id"].Value);
                                 // Taken from the parent element, not from the model's own
                                 // manufacturer attribute.
                                 temp_monitor.manufacturer = tempFacturer.manufacturer;
-                                temp_monitor.model = childNodettt.Attributes["model"].Value;
-                                temp_monitor.screenWidth = UtilityDll.MyDoubleParse(childNodettt.Attributes["screenWidth"].Value);
-                                temp_monitor.screenHeight = UtilityDll.MyDoubleParse(childNodettt.Attributes["screenHeight"].Value);
+                                temp_monitor.model = modelNode.Attributes["model"].Value;
+                                temp_monitor.screenWidth = UtilityDll.MyDoubleParse(modelNode.Attributes["screenWidth"].Value);
+                                temp_monitor.screenHeight = UtilityDll.MyDoubleParse(modelNode.Attributes["screenHeight"].Value);
 
-                                temp_monitor.bezelLeft = UtilityDll.MyDoubleParse(childNodettt.Attributes["bezelLeft"].Value);
-                                temp_monitor.bezelRight = UtilityDll.MyDoubleParse(childNodettt.Attributes["bezelRight"].Value);
-                                temp_monitor.bezelTop = UtilityDll.MyDoubleParse(childNodettt.Attributes["bezelTop"].Value);
-                                temp_monitor.bezelBottom = UtilityDll.MyDoubleParse(childNodettt.Attributes["bezelBottom"].Value);
-                                temp_monitor.resolutionWidth = Int32.Parse(childNodettt.Attributes["resolutionWidth"].Value);
-                                temp_monitor.resolutionHeight = Int32.Parse(childNodettt.Attributes["resolutionHeight"].Value);
+                                temp_monitor.bezelLeft = UtilityDll.MyDoubleParse(modelNode.Attributes["bezelLeft"].Value);
+                                temp_monitor.bezelRight = UtilityDll.MyDoubleParse(modelNode.Attributes["bezelRight"].Value);
+                                temp_monitor.bezelTop = UtilityDll.MyDoubleParse(modelNode.Attributes["bezelTop"].Value);
+                                temp_monitor.bezelBottom = UtilityDll.MyDoubleParse(modelNode.Attributes["bezelBottom"].Value);
+                                temp_monitor.resolutionWidth = Int32.Parse(modelNode.Attributes["resolutionWidth"].Value);
+                                temp_monitor.resolutionHeight = Int32.Parse(modelNode.Attributes["resolutionHeight"].Value);
 
-                                temp_monitor.refreshRate = Int32.Parse(childNodettt.Attributes["refreshRate"].Value);
-                                temp_monitor.dotPitch = UtilityDll.MyDoubleParse(childNodettt.Attributes["dotPitch"].Value);
+                                temp_monitor.refreshRate = Int32.Parse(modelNode.Attributes["refreshRate"].Value);
+                                temp_monitor.dotPitch = UtilityDll.MyDoubleParse(modelNode.Attributes["dotPitch"].Value);
 
                                 tempFacturer.modelList.Add(temp_monitor);
                             }
@@ -166,18 +166,18 @@ namespace XSpliteS
                     // in-memory value as well. For example 1920 × 0.2745 = 527.04.
                     temp_monitor.screenWidth = temp_monitor.resolutionWidth * temp_monitor.dotPitch;
 
-                    temp_str = Convert.ToDouble(temp_monitor.screenWidth).ToString("0.00");
+                    temp_str = temp_monitor.screenWidth.ToString("0.00");
                     element.SetAttribute("screenWidth", temp_str);
                     temp_monitor.screenHeight = temp_monitor.resolutionHeight * temp_monitor.dotPitch;
-                    temp_str = Convert.ToDouble(temp_monitor.screenHeight).ToString("0.00");
+                    temp_str = temp_monitor.screenHeight.ToString("0.00");
                     element.SetAttribute("screenHeight", temp_str);
-                    temp_str = Convert.ToDouble(temp_monitor.bezelLeft).ToString("0.00");
+                    temp_str = temp_monitor.bezelLeft.ToString("0.00");
                     element.SetAttribute("bezelLeft", temp_str);
-                    temp_str = Convert.ToDouble(temp_monitor.bezelRight).ToString("0.00");
+                    temp_str = temp_monitor.bezelRight.ToString("0.00");
                     element.SetAttribute("bezelRight", temp_str);
-                    temp_str = Convert.ToDouble(temp_monitor.bezelTop).ToString("0.00");
+                    temp_str = temp_monitor.bezelTop.ToString("0.00");
                     element.SetAttribute("bezelTop", temp_str);
-                    temp_str = Convert.ToDouble(temp_monitor.bezelBottom).ToString("0.00");
+                    temp_str = temp_monitor.bezelBottom.ToString("0.00");
                     element.SetAttribute("bezelBottom", temp_str);
                     element.SetAttribute("resolutionWidth", temp_monitor.resolutionWidth.ToString());
                     element.SetAttribute("resolutionHeight", temp_monitor.resolutionHeight.ToString());
@@ -199,7 +199,7 @@ namespace XSpliteS
         /// First match by manufacturer, then by model name. model is left untouched when nothing
         /// matches.
         /// </summary>
-        public bool GetSelectedFaturerAndModel(ref cls_monitors model)
+        public bool GetSelectedFacturerAndModel(ref cls_monitors model)
         {
             int count = this.facturerList_.Count;
             for (int i = 0; i < count; i++)
@@ -211,7 +211,7 @@ namespace XSpliteS
                         if (this.facturerList_[i].modelList[j].model == this.selected_model)
                         {
                             model = this.facturerList_[i].modelList[j];
-                            return true; ;
+                            return true;
                         }
                     }
                 }

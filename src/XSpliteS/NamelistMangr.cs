@@ -87,7 +87,7 @@ namespace XSpliteS
                 SmartDevice temp_device = _device_list[i];
                 XmlElement element = doc.CreateElement("device");
                 // Ids are renumbered 1..n by list position on save, replacing the stored Id.
-                element.SetAttribute("Id", ((int)(i + 1)).ToString());
+                element.SetAttribute("Id", (i + 1).ToString());
                 element.SetAttribute("name", temp_device.name);
                 element.SetAttribute("channel0", temp_device.channel0);
                 element.SetAttribute("channel1", temp_device.channel1);

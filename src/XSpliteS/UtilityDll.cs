@@ -4,7 +4,6 @@ using System.Text;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows;
-using System.Text;
 
 namespace XSpliteS
 {

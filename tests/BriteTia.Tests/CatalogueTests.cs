@@ -36,19 +36,19 @@ namespace BriteTia.Tests
             Assert.Equal(2, monitors.facturerList_.Count);
             Assert.Equal(2, monitors.facturerList_[1].modelList.Count);
             cls_monitors selected = null;
-            Assert.True(monitors.GetSelectedFaturerAndModel(ref selected));
+            Assert.True(monitors.GetSelectedFacturerAndModel(ref selected));
             Assert.Equal("B2", selected.model);
             Assert.Equal("Beta", selected.manufacturer);
             Assert.Equal(1.25, selected.bezelTop);
 
             monitors.SaveMonitorsFile("Alpha", "none");
-            Assert.False(monitors.GetSelectedFaturerAndModel(ref selected));
+            Assert.False(monitors.GetSelectedFacturerAndModel(ref selected));
             Assert.Equal("B2", selected.model);
 
             monitors.SaveMonitorsFile("Alpha", "A1");
             monitors.LoadMonitorsFiles(file);
             Assert.Equal("Alpha", monitors.selected_facturer);
-            Assert.True(monitors.GetSelectedFaturerAndModel(ref selected));
+            Assert.True(monitors.GetSelectedFacturerAndModel(ref selected));
             Assert.Equal(527.04, selected.screenWidth, 6);
             Assert.Equal(296.46, selected.screenHeight, 6);
             Assert.Equal(0.2745, selected.dotPitch, 9);
