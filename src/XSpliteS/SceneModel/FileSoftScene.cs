@@ -118,16 +118,13 @@ namespace XSpliteS.SceneModel
 				outPutChannel.screenId = 0;
 				outPutChannel.phy_ch = chid;
 				
-				double hpixel;
-				hpixel = (double)mon.screenWidth / mon.resolutionWidth;
-
-				hpixel = mon.dotPitch;
+				double hpixel = mon.dotPitch;
 
 				outPutChannel.pix_hsize = hpixel;
 				// Pixels are square, so the vertical pitch is the same as the horizontal pitch.
 				outPutChannel.pix_vsize = outPutChannel.pix_hsize;
-				outPutChannel.p_hpos_f = (double)zeroPt.x;
-				outPutChannel.p_vpos_f = (double)zeroPt.y;
+				outPutChannel.p_hpos_f = zeroPt.x;
+				outPutChannel.p_vpos_f = zeroPt.y;
 
 
 				//属性
@@ -257,7 +254,7 @@ namespace XSpliteS.SceneModel
 				uint wid = input.WinId;
 				int inputCHid = input.InputChannelId;
 				uint useDevId = input.devId;
-				item.WinId = (uint)wid;
+				item.WinId = wid;
 
 				item.SourceId = inputCHid;
 				item.win_full = 0;
@@ -644,29 +641,29 @@ namespace XSpliteS.SceneModel
 
 								truewin.pix_hsize_h = (int)utility.DispitchPhysicalTo1000Int(dotPitchValue);
 								truewin.pix_hsize_l = 0;
-								truewin.pix_vsize_h = (int)truewin.pix_hsize_h;
+								truewin.pix_vsize_h = truewin.pix_hsize_h;
 								truewin.pix_vsize_l = 0;
 
 								// Window fields start one index later than monitor fields: 0 is
 								// the id, 1 the source, 2-5 the pixel size, and positions begin at
 								// 6.
 								int tmp = (int.Parse(attr[6]) << 16) + int.Parse(attr[7]);
-								truewin.win_hstart = (double)utility.HexPhysicalPos2double((uint)tmp);
+								truewin.win_hstart = utility.HexPhysicalPos2double((uint)tmp);
 
 								tmp = (int.Parse(attr[8]) << 16) + int.Parse(attr[9]);
-								truewin.win_vstart = (double)utility.HexPhysicalPos2double((uint)tmp);
+								truewin.win_vstart = utility.HexPhysicalPos2double((uint)tmp);
 
 								tmp = (int.Parse(attr[10]) << 16) + int.Parse(attr[11]);
-								truewin.win_hend = (double)utility.HexPhysicalPos2double((uint)tmp);
+								truewin.win_hend = utility.HexPhysicalPos2double((uint)tmp);
 								tmp = (int.Parse(attr[12]) << 16) + int.Parse(attr[13]);
-								truewin.win_vend = (double)utility.HexPhysicalPos2double((uint)tmp);
+								truewin.win_vend = utility.HexPhysicalPos2double((uint)tmp);
 									truewin.win_full = int.Parse(attr[14]);
 								List<uint> devIds = new List<uint>();
 								// A window is kept only when its linked device list can be found.
 								// Its devId is then replaced by the first device in that list.
 								if (sdk.GetLinkedDevicesList(truewin.devId, ref devIds))
 								{
-									truewin.devId = (uint)devIds[0];// the first init device id
+									truewin.devId = devIds[0];// the first init device id
 									SeldeNexSDK.GetInst().m_smartWindowList.Add(truewin);
 								}
 							  }
