@@ -190,10 +190,8 @@ namespace XSpliteS.SceneModel
             // the load and delete code use. The file holds only the Combination element.
             string layoutFileName = string.Format("{0}{1}-{2}.xml", appPath, groupId+1, sceneId);
 
-            bool hasExited =  System.IO.File.Exists(layoutFileName);
             // xml相关
             XmlDocument xmlDoc = new XmlDocument();
-            DeviceScene testScene = new DeviceScene();
             XmlDeclaration xmldecl = xmlDoc.CreateXmlDeclaration("1.0", "utf-8", null);  //声明版本和编码 
             xmlDoc.AppendChild(xmldecl);
             XmlElement xmlElem = xmlDoc.CreateElement("Layout");
@@ -277,7 +275,7 @@ namespace XSpliteS.SceneModel
         /// </summary>
         private void saveLayoutFile(int sceneId, string layoutFileName,string sceneName)
         {
-            string filePath = "";
+            string attrValue = "";
             UtilityDll.OutputDebugStringW("==== start file");
             string backValue,tmpValue;
             // 1 保存屏幕LED发送数据
@@ -303,8 +301,8 @@ namespace XSpliteS.SceneModel
 
             // 1.0  分辨率信息数据
             Model.ResolutionFile.PIXEL_INFO pinfo = new Model.ResolutionFile.PIXEL_INFO();
-            Model.ResolutionFile reslutionInst = Model.ResolutionFile.GetInst();
-            if (reslutionInst.GetResolutionById(Model.Global.dropdownResolutionId, ref pinfo))
+            Model.ResolutionFile resolutionInst = Model.ResolutionFile.GetInst();
+            if (resolutionInst.GetResolutionById(Model.Global.dropdownResolutionId, ref pinfo))
             {
                 XmlElement resolExtAttribute = xmlDoc.CreateElement("resolution");
                 // The order of these 11 timing fields must match the loader. The element is
@@ -345,28 +343,23 @@ namespace XSpliteS.SceneModel
                 smart_output.screenId = 0;
                 smart_output.phy_ch = groupChId;
 
-                double pix_pitch = (double)tMonitors.screenWidth / tMonitors.resolutionWidth;
-                pix_pitch = tMonitors.dotPitch;
+                double pix_pitch = tMonitors.dotPitch;
                 smart_output.pix_hsize = pix_pitch; // 点距
                 smart_output.pix_vsize = smart_output.pix_hsize;
 
-                smart_output.p_hpos_f = (double)pos.x;
-                smart_output.p_vpos_f = (double)pos.y;
+                smart_output.p_hpos_f = pos.x;
+                smart_output.p_vpos_f = pos.y;
                 smart_output.h_start = 0;
                 smart_output.h_size = (uint)tMonitors.resolutionWidth;
                 smart_output.v_start = 0;
                 smart_output.v_size = (uint)tMonitors.resolutionHeight;
-                smart_output.mirror = (uint)(tMonitors.mirrorMode == true ? 1 : 0);
+                smart_output.mirror = (uint)(tMonitors.mirrorMode ? 1 : 0);
                 smart_output.rotation = (uint)tMonitors.rotation;
                 smart_output.displayMode = (uint)tMonitors.displayMode;
                 smart_output.devId = (uint)groupId;
 
                 uint dispitchValue = utility.DispitchPhysicalTo1000Int(smart_output.pix_hsize);
 
-                uint fpga_precision_h = 0x00000000;
-                uint fpga_precision_v = dispitchValue;
-                uint driverAdvance = fpga_precision_v;
-                uint fpga_precision = fpga_precision_h;
                 uint HorPosHigh, HorPosLow, VerPosHigh, VerPosLow;
                 uint hex_hpos = utility.PhysicalPos2Hex(smart_output.p_hpos_f);
                 // The 32-bit position is split into two 16-bit fields. For example, 74565
@@ -381,33 +374,33 @@ namespace XSpliteS.SceneModel
                 // field 1 as the dot pitch, fields 5 to 8 as the position halves, and fields 9 to
                 // 15 as the start, size, mirror, rotation and display mode. It also rejects any
                 // Device whose param does not split into exactly 16 fields.
-                backValue = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15}", smart_output.phy_ch-1, dispitchValue, fpga_precision,
-                                                                     driverAdvance, fpga_precision, HorPosHigh, HorPosLow, VerPosHigh, VerPosLow,
+                backValue = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15}", smart_output.phy_ch-1, dispitchValue, 0,
+                                                                     dispitchValue, 0, HorPosHigh, HorPosLow, VerPosHigh, VerPosLow,
                                                                      smart_output.h_start, smart_output.v_start,
                                                                      smart_output.h_size, smart_output.v_size,
                                                                      smart_output.mirror, smart_output.rotation, smart_output.displayMode);
 
-                filePath = string.Format("{0}",tMonitors.Id);
-                childNode.SetAttribute("Id", filePath);
+                attrValue = string.Format("{0}",tMonitors.Id);
+                childNode.SetAttribute("Id", attrValue);
                 childNode.SetAttribute("param", backValue);
                 
-                string[] bzelValue = new string[4];
-                bzelValue[0] = string.Format("{0}", tMonitors.bezelTop);
-                bzelValue[1] = string.Format("{0}", tMonitors.bezelBottom);
-                bzelValue[2] = string.Format("{0}", tMonitors.bezelLeft);
-                bzelValue[3] = string.Format("{0}", tMonitors.bezelRight);
+                string[] bezelValue = new string[4];
+                bezelValue[0] = string.Format("{0}", tMonitors.bezelTop);
+                bezelValue[1] = string.Format("{0}", tMonitors.bezelBottom);
+                bezelValue[2] = string.Format("{0}", tMonitors.bezelLeft);
+                bezelValue[3] = string.Format("{0}", tMonitors.bezelRight);
 
                 // The bezel list is separated by commas, so a decimal comma from the current
                 // culture is turned into a dot before joining. Otherwise one value would split
                 // into two fields.
                 for (int frameIndex = 0; frameIndex < 4;frameIndex++)
                 {
-                    if (bzelValue[frameIndex].Contains(','))
+                    if (bezelValue[frameIndex].Contains(','))
                     {
-                        bzelValue[frameIndex] = bzelValue[frameIndex].Replace(',', '.');
+                        bezelValue[frameIndex] = bezelValue[frameIndex].Replace(',', '.');
                     }
                 }
-                backValue = string.Format("{0},{1},{2},{3}", bzelValue[0],bzelValue[1],bzelValue[2],bzelValue[3]);
+                backValue = string.Format("{0},{1},{2},{3}", bezelValue[0],bezelValue[1],bezelValue[2],bezelValue[3]);
 
                 childNode.SetAttribute("frame", backValue);
 
@@ -427,28 +420,28 @@ namespace XSpliteS.SceneModel
             //3. 存储模式信息
             SeldeNexSDK uiSdkInst = SeldeNexSDK.GetInst();
             SeldeNexModel uiSdkModeInst = SeldeNexModel.GetInst();
-            int nCount1 = uiSdkModeInst.GetDeviceCount();
+            int deviceCount = uiSdkModeInst.GetDeviceCount();
             EnumDeviceMode devMode = EnumDeviceMode.DeviceMode_MainDevice;
             uint tmpDevId = 0;
             // Devices are numbered from 1 to the count. A device whose mode cannot be read gets no
             // Mode element.
-            for (uint i = 1; i <= nCount1; i++)
+            for (uint i = 1; i <= deviceCount; i++)
             {
                 devMode = EnumDeviceMode.DeviceMode_MainDevice;
                 if (uiSdkInst.GetDeviceMode(i, ref devMode))
                 {
                     XmlElement childModeNode = xmlDoc.CreateElement("Mode");
-                    filePath = i.ToString();
-                    childModeNode.SetAttribute("devId", filePath);
+                    attrValue = i.ToString();
+                    childModeNode.SetAttribute("devId", attrValue);
                     backValue = ((int)devMode).ToString();
-                    childModeNode.SetAttribute("mode", backValue.ToString());
+                    childModeNode.SetAttribute("mode", backValue);
 
                     // This is reset for each device, so the linked Id is 0 unless
                     // GetNextLinkedDevId sets it.
                     tmpDevId = 0;
                     SeldeNexModel.GetInst().GetNextLinkedDevId(i, ref tmpDevId);
-                    filePath = tmpDevId.ToString();
-                    childModeNode.SetAttribute("DevLinkNextDevId", filePath);
+                    attrValue = tmpDevId.ToString();
+                    childModeNode.SetAttribute("DevLinkNextDevId", attrValue);
 
                     xmlDeviceModeElem.AppendChild(childModeNode);
                 }
@@ -535,19 +528,18 @@ namespace XSpliteS.SceneModel
                                                     HStartHigh, HStartLow, VStartHigh, VStartLow,
                                                     HEndHigh, HEndLow, VEndHigh, VEndLow, 0);
 
-                    filePath = string.Format("{0}", smart_winContext.WinId);
-                    childNode.SetAttribute("Id", filePath);
+                    attrValue = string.Format("{0}", smart_winContext.WinId);
+                    childNode.SetAttribute("Id", attrValue);
 
-                    filePath = string.Format("{0}", smart_winContext.devId);
-                    filePath = "";
+                    attrValue = "";
                     for (int x = 0; x < physical.Count; x++)
                     {
                         string temp = string.Format("{0},", physical[x]);
-                        filePath += temp;
+                        attrValue += temp;
                     }
                     // This gives a list such as "3,4,5" with no trailing comma.
-                    filePath = filePath.TrimEnd(',');
-                    childNode.SetAttribute("devId", filePath);
+                    attrValue = attrValue.TrimEnd(',');
+                    childNode.SetAttribute("devId", attrValue);
                     childNode.SetAttribute("param", backValue);
                 }
 
@@ -605,7 +597,7 @@ namespace XSpliteS.SceneModel
         private bool loadLayoutFileDataFromXML(string layoutFileName, ref DeviceScene deviceScene)
         {
             uint device=1;
-            int screenCount = 0;
+            int channelIndex = 0;
             try
             {
 
@@ -621,7 +613,7 @@ namespace XSpliteS.SceneModel
                 xmlDoc.LoadXml(xmlVal);
                 XmlNodeList xnlLayout = xmlDoc.GetElementsByTagName("Layout");
                 XmlNodeList xnlMonitors = xmlDoc.GetElementsByTagName("Monitors");
-                XmlNodeList xnlResoluton = xmlDoc.GetElementsByTagName("resolution");
+                XmlNodeList xnlResolution = xmlDoc.GetElementsByTagName("resolution");
                 XmlNodeList xnlWindows = xmlDoc.GetElementsByTagName("Windows");
                 XmlNodeList xnlDevMode = xmlDoc.GetElementsByTagName("ModesList");
 
@@ -663,7 +655,7 @@ namespace XSpliteS.SceneModel
                             // the save does, so Id 6 loads as device 2 with phy_ch 2. Field 0 of
                             // param is not read.
                             device = ((Id-1) / 4)+1;
-                            screenCount = ((int)Id-1) % 4;
+                            channelIndex = ((int)Id-1) % 4;
                             Model.SMART_LED_OUTPUTCHANNEL smart_out = new Model.SMART_LED_OUTPUTCHANNEL();
                             string[] splitArray = param.Split(',');
                             if (splitArray.Length == 16)
@@ -678,8 +670,8 @@ namespace XSpliteS.SceneModel
                                 int hexpos = (int.Parse(splitArray[5]) << 16) + int.Parse(splitArray[6]);
                                 double hexPosValue = utility.HexPhysicalPos2double((uint)hexpos);
 
-                                smart_out.devId = (uint)device;
-                                smart_out.phy_ch = (uint)screenCount + 1;
+                                smart_out.devId = device;
+                                smart_out.phy_ch = (uint)channelIndex + 1;
                                 smart_out.pix_hsize = dispitchValue;
                                 smart_out.pix_vsize = smart_out.pix_hsize;
                                 smart_out.p_hpos_f = hexPosValue;
@@ -724,14 +716,14 @@ namespace XSpliteS.SceneModel
                     }
                 }
 
-                if (xnlResoluton!=null)
+                if (xnlResolution!=null)
                 {
                     // This block depends on the Monitors block above having filled
                     // smartOutputChannel first. One resolution is registered per group of four
                     // outputs: 9 outputs give 9 / 4 = 2, so devices 1 and 2 get it, and fewer than
                     // 4 outputs register none.
-                    int devPosInfo = deviceScene.smartOutputChannel.Count / 4;
-                    foreach (XmlNode xn in xnlResoluton)
+                    int deviceCount = deviceScene.smartOutputChannel.Count / 4;
+                    foreach (XmlNode xn in xnlResolution)
                     {
                         if (xn.Attributes.Count > 0)
                         {
@@ -758,7 +750,7 @@ namespace XSpliteS.SceneModel
                                 pixel_info.RefreshRate = int.Parse(arrayVal[10]);
                                 smart_reso = pixel_info.Transmit2();
                                 smart_reso.devId = 1;
-                                for (uint devCount = 1; devCount <=devPosInfo; devCount++)
+                                for (uint devCount = 1; devCount <=deviceCount; devCount++)
                                 {
                                     smart_reso.devId = devCount;
                                     SeldeNexSDK.GetInst().AddDevResolution(devCount, smart_reso);
@@ -801,8 +793,6 @@ namespace XSpliteS.SceneModel
                             // with no matching device, are skipped.
                             if (xnf.Attributes.Count >= 3)
                             {
-                                xnf.Attributes.GetEnumerator();
-
                                 string param = xnf.Attributes["param"].Value;
                                 uint.TryParse(xnf.Attributes["Id"].Value,out Id);
                                 string devId = xnf.Attributes["devId"].Value;
@@ -812,12 +802,12 @@ namespace XSpliteS.SceneModel
                                 if (15 == splitArray.Length)
                                 {
                                     Model.SMART_WINCONTEXT smart_windctx = new Model.SMART_WINCONTEXT();
-                                    string[] deVidArray = devId.Split(',');
-                                    if (deVidArray.Length>0)
+                                    string[] devIdArray = devId.Split(',');
+                                    if (devIdArray.Length>0)
                                     {
                                         // Only the first device in the comma list is kept for the
                                         // window.
-                                        smart_windctx.devId = uint.Parse(deVidArray[0]);
+                                        smart_windctx.devId = uint.Parse(devIdArray[0]);
                                         // Window Ids of 10 or more are cut down by integer
                                         // division, so 23 loads as 2 and 10 loads as 1. Ids below
                                         // 10 are kept as written.
@@ -879,7 +869,7 @@ namespace XSpliteS.SceneModel
 
         public void UpdateSceneNameById(int groupId,int sceneId,string name)
         {
-            bool bExited = false;
+            bool bExisted = false;
             try{
                 string appPath = Model.Global.App_path + "\\" + "DeviceLayout\\";
                 string layoutFileName = string.Format("{0}Layout-{1}.xml", appPath, sceneId);
@@ -893,13 +883,13 @@ namespace XSpliteS.SceneModel
                     {
                         m_sceneList[groupId][i].bValidScene = true; //设置有效
                         m_sceneList[groupId][i].Name = name;
-                        bExited = true;
+                        bExisted = true;
                         break;
                     }
                 }
                 // A scene added here keeps bValidScene false, so its Name getter returns "" until
                 // something marks it valid.
-                if (!bExited)
+                if (!bExisted)
                 {
                     DeviceScene temp = new DeviceScene();
                     temp.Id = sceneId;
