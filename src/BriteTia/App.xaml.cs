@@ -39,8 +39,7 @@ namespace BriteTia
             }
             try
             {
-                string strAppPath = System.Environment.CurrentDirectory;
-                strAppPath = System.AppDomain.CurrentDomain.BaseDirectory;
+                string strAppPath = System.AppDomain.CurrentDomain.BaseDirectory;
 
                 string strLine = string.Empty;
                 string strProcListPath = strAppPath + "ProcList.txt";

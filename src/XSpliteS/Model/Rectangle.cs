@@ -27,7 +27,7 @@ namespace XSpliteS.Model
         /// <summary>
         /// True when the two areas overlap; areas that only touch at an edge do not.
         /// </summary>
-        public bool diff(Rectangle other)
+        public bool overlaps(Rectangle other)
         {
             return min.x < other.max.x && other.min.x < max.x
                 && min.y < other.max.y && other.min.y < max.y;

@@ -481,15 +481,15 @@ namespace XSpliteS.SceneModel
                 smart_winContext.win_vstart = offset_y;
                 smart_winContext.win_vend = offset_y + Height;
 
-                // Devices 1 to 20 are tested against the window. Every device for which diff
-                // returns true is listed in devId. tempDevid ends up as the highest such Id, or
+                // Devices 1 to 20 are tested against the window. Every device whose bounds
+                // overlap it is listed in devId. tempDevid ends up as the highest such Id, or
                 // stays -1 when none match.
                 for (int k = 0; k < 20; k++)
                 {
                     int deviceId = k + 1;
                     Model.Rectangle rectInput = new Model.Rectangle(smart_winContext.win_hstart, smart_winContext.win_vstart, smart_winContext.win_hend, smart_winContext.win_vend);
                     Model.Rectangle rectPhysical = Model.gui.displayWall.getPhysicalBoundsById((uint)deviceId);
-                    bool bret = rectPhysical.diff(rectInput);
+                    bool bret = rectPhysical.overlaps(rectInput);
                     if (bret)
                     {
                         tempDevid = deviceId;
